@@ -1,0 +1,89 @@
+using Portable.Helper;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+
+namespace Portable
+{
+    public static class HybridRouteHandler
+    {
+        public static string UrlScheme { get; set; } = "hybrid:";
+
+        static HybridRouteHandler()
+        {
+            Controllers = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        public static void ClearControllers()
+        {
+            Controllers.Clear();
+        }
+
+        public static void RegisterController(IHybridController controller)
+        {
+            Controllers.Add(controller.ControllerName, controller);
+        }
+
+        public static T GetController<T>(string controllerName)
+        {
+            return ((T)Controllers[controllerName]);
+        }
+
+        public static bool HandleRequest(string url)
+        {
+            if (!url.StartsWith(UrlScheme)) return false;
+            if (url == UrlScheme) return false;
+
+            var parts = url.Substring(UrlScheme.Length).Split('?');
+            var methodName = parts[0];
+            var moduleName = null as string;
+            if (methodName.Contains("/"))
+            {
+                var split = methodName.Split('/');
+                moduleName = split[0];
+                methodName = split[1];
+            }
+            var controller = Controllers[moduleName];
+
+            var method = controller.GetType().GetRuntimeMethod(methodName);
+            var parameters = method.GetParameters();
+            var requestType = parameters.FirstOrDefault()?.ParameterType;
+            var data = null as object;
+            var paramsIn = null as object[];
+
+            if (requestType != null)
+            {
+                data = parts[1].DecodeHybridObject(requestType);
+                paramsIn = new object[] { data };
+            }
+
+            try
+            {
+                Task.Run(() =>
+                {
+                    method.Invoke(controller, paramsIn);
+                });
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+
+            return true;
+        }
+
+        private static Dictionary<string, Object> Controllers { get; set; }
+
+        private static MethodInfo GetRuntimeMethod(this Type type, string name)
+        {
+            var typeList = type.GetRuntimeMethods();
+            foreach (var tl in typeList)
+            {
+                if (tl.Name == name && tl.IsPublic && !tl.IsSpecialName && tl.DeclaringType != typeof(object)) return tl;
+            }
+            return null;
+        }
+    }
+}

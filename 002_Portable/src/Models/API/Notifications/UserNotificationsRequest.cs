@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Notifications
+{
+    public class UserNotificationsRequest
+    {
+        public int[] notifications { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Orders
+{
+    class ContractResponse : Response
+    {
+        public Contracts contract { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Portable.Models.App.Orders;
+
+namespace Portable.Models.API.Orders
+{
+    class NewOrderRequest : NewOrder
+    {
+    }
+}

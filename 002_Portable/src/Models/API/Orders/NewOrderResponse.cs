@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Orders
+{
+    class NewOrderResponse : Response
+    {
+        public string orderRequestId { get; set; }
+    }
+}

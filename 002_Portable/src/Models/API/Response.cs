@@ -1,0 +1,9 @@
+namespace Portable.Models.API
+{
+    public class Response
+    {
+        public bool success { get; set; }
+        public string errorCode { get; set; }
+        public string errorDescription { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Portable.Models.API.Users
+{
+    class CheckStatusRequest
+    {
+        public string email { get; set; }
+        public string language { get; set; }
+        public DeviceUser device { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class CheckStatusResponse : Response
+    {
+        public User User { get; set; }
+    }
+}
