@@ -15,7 +15,7 @@ namespace Portable
         string[] GetLog(string file);
         void DeleteLogs(string[] files);
         bool IsAppVisible();
-        void ExecuteJSFunction(string function, object[] parameters);
+        void ExecuteJSFunction(string function, params object[] parameters);
         IDeviceInfo GetDeviceInfo();
         void RegisterService(IService service);
         IService GetService<T>();

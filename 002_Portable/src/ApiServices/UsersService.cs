@@ -11,8 +11,7 @@ using Portable.Models.API;
 namespace Portable.ApiServices
 {
     /// <summary>
-    /// Users service calls. _serviceUri is built by Path.Combine, and AppConfig.UsersUrl's own
-    /// leading "/" may affect how it joins to the base.
+    /// Users service calls. _serviceUri is built by Path.Combine.
     /// </summary>
     static class UsersService
     {

@@ -123,7 +123,7 @@ namespace Portable.Config {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to /usersService/.
+        ///   Looks up a localized string similar to usersService/.
         /// </summary>
         internal static string UsersUrl {
             get {

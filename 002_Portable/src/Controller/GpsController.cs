@@ -22,7 +22,7 @@ namespace Portable.Controller
 
         public void StopTruckLocationService()
         {
-            TruckLocationService service = webView.GetService<TruckLocationService>();
+            IService service = webView.GetService<TruckLocationService>();
             service?.Stop();
         }
 
@@ -32,7 +32,7 @@ namespace Portable.Controller
         /// </summary>
         public void InitTruckLocationService(HybridRequestModel<string> model)
         {
-            TruckLocationService service = webView.GetService<TruckLocationService>();
+            IService service = webView.GetService<TruckLocationService>();
             service?.Stop();
             SettingsDAO settingsDao = new SettingsDAO(dataAccess);
             TruckLocationService truckLocationService = new TruckLocationService(model);
@@ -56,7 +56,7 @@ namespace Portable.Controller
             {
                 LocationResponse positionResult = await GpsService.GetPosition(model.Data);
                 // A reply with success false is still passed on, marked as a server error.
-                ResultCode resultCode = positionResult.success ? ResultCode.OK : ResultCode.InternalServerError;
+                ResultCode resultCode = positionResult.success ? ResultCode.OK : ResultCode.Error;
 
                 HybridResponseModel response = new HybridResponseModel
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Portable.ApiServices;
 using Portable.DAO;
@@ -50,7 +51,7 @@ namespace Portable.Controller
         private async Task<Dictionary<string, string>> GetTranslationsAsync(string language)
         {
             LanguagesResponse languageResult = await UsersService.GetTranslationsAsync(language);
-            ResultCode resultCode = languageResult.success ? ResultCode.OK : ResultCode.InternalServerError;
+            ResultCode resultCode = languageResult.success ? ResultCode.OK : ResultCode.Error;
 
             if (languageResult.success)
             {

@@ -170,7 +170,7 @@ namespace Portable.Controller
 			try
 			{
 				CheckAppVersionResponse appversion = await UsersService.CheckAppVersion();
-				ResultCode resultCode = appversion.success ? ResultCode.OK : ResultCode.InternalServerError;
+				ResultCode resultCode = appversion.success ? ResultCode.OK : ResultCode.Error;
 
 				string appVersion = webView.GetDeviceInfo().AppVersion;
 				// Version throws on an unparseable string, and that error is not caught here.

@@ -6,7 +6,8 @@ using Portable.Models.API.Users;
 using Portable.Models.App;
 using Portable.Models.App.Register;
 using Portable.Services;
-using DeviceUser = Portable.Models.API.Users.DeviceUser;
+using DeviceUser = Portable.Models.App.DeviceUser;
+using User = Portable.Models.App.User;
 
 namespace Portable.Controller
 {
@@ -55,9 +56,9 @@ namespace Portable.Controller
 
         // A reply marked unsuccessful still counts as OK once the server reports at least
         // EmailSent, so an address that has already started signup can continue.
-        ResultCode resultCode = !result.success && (result.info == null || result.info.status < RegistrationState.EmailSent) ? ResultCode.Error : ResultCode.OK;
+        ResultCode resultCode = !result.success && (result.info == null || result.info.status < UserStatus.VerificationEmailSent) ? ResultCode.Error : ResultCode.OK;
         // Error puts the stored user back to Unregistered, not the state it had before.
-        UserStatus status = resultCode == ResultCode.OK ? UserStatus.EmailAddressEntered : UserStatus.Unregistered;
+        UserStatus status = resultCode == ResultCode.OK ? UserStatus.VerificationEmailSent : UserStatus.NotRegistered;
 
 
         HybridResponseModel response = new HybridResponseModel
@@ -197,7 +198,7 @@ namespace Portable.Controller
         }
 
 
-        UserStatus status = resultCode == ResultCode.OK ? UserStatus.PhoneNumberEntered : UserStatus.EmailAddressValidated;
+        UserStatus status = resultCode == ResultCode.OK ? UserStatus.SmsSent : UserStatus.EmailValidated;
 
 
         HybridResponseModel response = new HybridResponseModel

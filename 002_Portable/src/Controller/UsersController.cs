@@ -3,15 +3,11 @@ using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Portable.ApiServices;
-using Portable.Constants.API.Users;
 using Portable.DAO;
-using Portable.Database;
 using Portable.Helper;
 using Portable.Models.API;
 using Portable.Models.API.Users;
 using Portable.Models.App;
-using Portable.Models.DB;
-using Portable.Models.DB.Users;
 using Response = Portable.Models.API.Response;
 
 namespace Portable.Controller

@@ -25,7 +25,7 @@ namespace Portable.Services
                 {
                     email = _emailAddress.EmailAddress,
                     language = new SettingsDAO(DataAccess).GetLanguage(),
-                    device = Models.API.Users.DeviceUser.FromDeviceInfo(WebView.GetDeviceInfo())
+                    device = Models.App.DeviceUser.FromDeviceInfo(WebView.GetDeviceInfo())
                 });
                 if (result.success && result.User.status == Models.App.UserStatus.EmailValidated)
                 {

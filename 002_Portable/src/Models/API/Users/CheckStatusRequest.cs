@@ -4,6 +4,6 @@ namespace Portable.Models.API.Users
     {
         public string email { get; set; }
         public string language { get; set; }
-        public DeviceUser device { get; set; }
+        public Models.App.DeviceUser device { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class AvailableLanguagesResponse : Response
+    {
+        public Models.App.Language[] languages { get; set; }
+    }
+}

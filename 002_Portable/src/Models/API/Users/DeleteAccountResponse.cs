@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class DeleteAccountResponse : Response
+    {
+        public string requestId { get; set; }
+    }
+}

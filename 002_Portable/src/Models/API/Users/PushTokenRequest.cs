@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class PushTokenRequest
+    {
+        public string PushToken { get; set; }
+    }
+}

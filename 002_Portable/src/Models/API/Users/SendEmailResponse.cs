@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class SendEmailResponse : Response
+    {
+        public User info { get; set; }
+    }
+}

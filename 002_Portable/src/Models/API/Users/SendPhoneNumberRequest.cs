@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class SendPhoneNumberRequest : CheckStatusRequest
+    {
+        public string phone { get; set; }
+    }
+}

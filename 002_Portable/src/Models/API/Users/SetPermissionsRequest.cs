@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class SetPermissionsRequest
+    {
+        public ContractsPermissions permissions { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Portable.Models.API.Users
+{
+    class SettingsRequest : Models.App.Settings
+    {
+    }
+}

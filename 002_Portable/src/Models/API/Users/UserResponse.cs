@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class UserResponse : Response
+    {
+        public User user { get; set; }
+    }
+}

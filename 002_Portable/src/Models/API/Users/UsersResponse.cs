@@ -1,0 +1,7 @@
+namespace Portable.Models.API.Users
+{
+    class UsersResponse : Response
+    {
+        public User[] users { get; set; }
+    }
+}
