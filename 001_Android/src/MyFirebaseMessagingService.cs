@@ -17,7 +17,7 @@ public class MyFirebaseMessagingService : FirebaseMessagingService
 {
 	public override void OnNewToken(string token)
 	{
-		MainActivity._dataAccess.Save(KeysDict.DeviceInfo, token);
+		MainActivity._dataAccess.Save(KeysDict.FirebaseToken, token);
 		base.OnNewToken(token);
 	}
 

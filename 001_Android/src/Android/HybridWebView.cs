@@ -12,7 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Portable.Service;
+using Portable.Services;
 using Android.Provider;
 using Android.Bluetooth;
 using Android.Runtime;
@@ -207,7 +207,7 @@ namespace Android
 			((Activity)webView.Context).RunOnUiThread(action);
 		}
 
-		public void ExecuteJSFunction(string function, object[] parameters)
+		public void ExecuteJSFunction(string function, params object[] parameters)
 		{
 			var strFunction = "";
 			strFunction = strFunction + function + "(";
@@ -316,7 +316,7 @@ namespace Android
 
 		public void LogException(Exception exception)
 		{
-			string timestamp = DateTime.UtcNow.ToString("yyyyMMddHHmmssmmm");
+			string timestamp = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff");
 
 			var logDirectory = new File(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/logs/");
 			logDirectory.Mkdirs();

@@ -156,9 +156,7 @@ namespace Android
 
 		public static void LogException(Exception exception)
 		{
-			// "mmm" repeats the minutes, not milliseconds, so two exceptions within one second get
-			// the same file name and CreateNewFile leaves the earlier file.
-			string timestamp = DateTime.UtcNow.ToString("yyyyMMddHHmmssmmm");
+			string timestamp = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff");
 
 			var logDirectory = new File(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/logs/");
 			logDirectory.Mkdirs();
