@@ -40,6 +40,10 @@ class Client(WebSocket socket, User user)
 
     public async Task RunSender()
     {
+        // The app's client (WebSocketSharp) stops delivering messages when one arrives while its
+        // OnOpen handler still runs: it then calls Delegate.BeginInvoke, which .NET does not support
+        // (Mono on a device does). So a new connection's first answers wait until OnOpen is done.
+        await Task.Delay(TimeSpan.FromSeconds(1));
         await foreach (string message in outgoing.Reader.ReadAllAsync())
             await socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None);
     }
