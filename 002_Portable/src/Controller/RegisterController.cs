@@ -55,9 +55,9 @@ namespace Portable.Controller
 
 
         // A reply marked unsuccessful still counts as OK once the server reports at least
-        // EmailSent, so an address that has already started signup can continue.
+        // VerificationEmailSent, so an address that has already started signup can continue.
         ResultCode resultCode = !result.success && (result.info == null || result.info.status < UserStatus.VerificationEmailSent) ? ResultCode.Error : ResultCode.OK;
-        // Error puts the stored user back to Unregistered, not the state it had before.
+        // Error puts the stored user back to NotRegistered, not the state it had before.
         UserStatus status = resultCode == ResultCode.OK ? UserStatus.VerificationEmailSent : UserStatus.NotRegistered;
 
 
