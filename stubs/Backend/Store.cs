@@ -54,7 +54,6 @@ class Client(WebSocket socket, User user)
 class Store
 {
     public static readonly JsonSerializerOptions Json = new() { PropertyNamingPolicy = null };
-    public static readonly UserStatus[] Statuses = Enum.GetValues<UserStatus>();
 
     readonly JsonObject seed;
     readonly List<User> users = new();
