@@ -105,6 +105,32 @@ public sealed class Backend : IDisposable
 
     public void Dispose() => Stop();
 
+    /// <summary>Runs the action with the backend stopped: nothing answers on its port, or, given a
+    /// reply, every request gets that reply (HTTP 200) in its place.</summary>
+    public void Without(Action action, string? reply = null)
+    {
+        Stop();
+        var listener = new System.Net.HttpListener();
+        try
+        {
+            if (reply != null)
+            {
+                listener.Prefixes.Add(Http.BaseAddress!.ToString());
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (true) (await listener.GetContextAsync()).Response.Close(System.Text.Encoding.UTF8.GetBytes(reply), false);
+                });
+            }
+            action();
+        }
+        finally
+        {
+            listener.Close();
+            Start();
+        }
+    }
+
     /// <summary>The texts of the mails and SMS sent to that address.</summary>
     public string[] Outbox(string to) =>
         JsonNode.Parse(Http.GetStringAsync("backoffice/outbox?to=" + Uri.EscapeDataString(to)).Result)!.AsArray()

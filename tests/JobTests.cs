@@ -48,6 +48,13 @@ public class JobTests(Backend backend)
 
         device.Call("Splash/AppVersion");
         device.Output.Take(l => l == @"js $$('head').append('<style>.light:after{content: \'v1.0.0\';}</style>')");
+
+        // A refusal that names no versions.
+        backend.Without(() =>
+        {
+            device.Call("Login/CheckAppVersion", null, "version");
+            Assert.Equal(500, Code(device.Js("version")));
+        }, "{\"success\":false}");
     }
 
     [Fact]
@@ -89,6 +96,9 @@ public class JobTests(Backend backend)
 
         device.Call("Register/VerifyCode", device.Form("000-000"));
         Assert.Equal(204, Code(device.Js("register.verifyCode")));
+        // A form without the phone number.
+        device.Call("Register/VerifyCode", new { EmailAddress = device.Email, VerificationCode = "000-000" });
+        Assert.Equal(204, Code(device.Js("register.verifyCode")));
         device.Call("Register/VerifyCode", device.Form(sms[0][^7..]));
         Assert.Equal(200, Code(device.Js("register.verifyCode")));
 
@@ -124,6 +134,14 @@ public class JobTests(Backend backend)
         Thread.Sleep(500);
         device.Call("Home/Init");
         Assert.Equal(204, Code(device.Js("home.checkPopup")));
+
+        // The popup's request fails.
+        backend.Without(() =>
+        {
+            device.Call("Home/Init");
+            device.Js("home.init");
+            Assert.Equal(502, Code(device.Js("home.checkPopup")));
+        });
     }
 
     [Fact]
@@ -182,6 +200,12 @@ public class JobTests(Backend backend)
         Assert.Contains("<string name=\"FirebaseToken\">\"push-token-1\"</string>", device.Preferences);
         device.Call("Settings/SendPushToken");
         backend.Output.Take(l => l == $"push token of {device.Email}: push-token-1");
+        // Offline the send fails without ending the app.
+        backend.Without(() =>
+        {
+            device.Call("Settings/SendPushToken");
+            Assert.False(device.Exited(3));
+        });
 
         device.Send("push Truck on its way|Delivery 80000001 left the plant");
         device.Output.Take(l => l.StartsWith("notification ") && l.EndsWith(" Truck on its way: Delivery 80000001 left the plant"));
@@ -224,6 +248,13 @@ public class JobTests(Backend backend)
         Assert.Equal(200, Code(device.Js("orders.setCustomers")));
         var customers = device.Js("orders.getCustomers")!["Data"]!.AsArray();
         Assert.Equal("C-1002", (string?)Assert.Single(customers, c => (bool)c!["follow"]!)!["customer_sap_id"]);
+
+        // A reply that is no JSON, such as a proxy's error page.
+        backend.Without(() =>
+        {
+            device.Call("Orders/SaveFollows", new { follows = new[] { "S-7002" } });
+            Assert.Equal(502, Code(device.Js("shipTos.saveFollows")));
+        }, "<html>Service unavailable</html>");
     }
 
     [Fact]
@@ -253,6 +284,9 @@ public class JobTests(Backend backend)
         device.Call("Orders/LoadFavorites", new { });
         Assert.Equal(new[] { "Tower", "Pier", "Tower" }, device.Js("orders.favorites.loadFavorites")!.AsArray().Select(f => (string?)f!["Name"]));
 
+        // A call that throws is written to the log.
+        device.Call("Orders/DeleteOrderFavorite", null, "favorites");
+        device.Output.Take(l => l.Contains("NullReferenceException"));
         device.Call("Orders/DeleteOrderFavorite", new { Name = "Tower" }, "favorites");
         Assert.Equal("Pier", (string?)Assert.Single(device.Js("favorites")!["Data"]!.AsArray())!["Name"]);
         device.Call("Orders/GetOrderFavorites", null, "favorites");
@@ -452,12 +486,17 @@ public class JobTests(Backend backend)
     public void DeviceInput()
     {
         using var device = new Device();
+        // hybrid: URLs with no controller, a method that is not public, or no data for the method's
+        // parameter are not routed.
+        device.Send("hybrid:Init");
         device.Send("back");
         device.Output.Take(l => l == "js app.methods.goBack()");
+        device.Send("hybrid:Orders/GetOrdersDateRange");
         device.Send("alert Saved");
         device.Output.Take(l => l == "dialog Saved [Ok]");
         device.Send("ok");
         device.Output.Take(l => l == "jsresult confirm");
+        device.Send("hybrid:Settings/Init");
         device.Send("confirm Cancel the order?");
         device.Output.Take(l => l == "dialog Cancel the order? [Ok] [Cancel]");
         device.Send("cancel");
@@ -477,11 +516,12 @@ public class JobTests(Backend backend)
         {
             dataDir = device.DataDir;
             email = device.Email;
-            device.Send("hybrid:Nowhere/Nothing");
+            // The controller throws on a request without its data.
+            device.Call("Orders/GetContractItems", null, "items");
             Assert.True(device.Exited(10));
         }
         string log = Assert.Single(Directory.GetFiles(Path.Combine(dataDir, "logs"), "trace_*.stack"));
-        Assert.Contains("KeyNotFoundException", File.ReadAllText(log));
+        Assert.Contains("NullReferenceException", File.ReadAllText(log));
 
         backend.BackOffice("debug", email);
         using var restarted = new Device(dataDir);

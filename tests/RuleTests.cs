@@ -10,19 +10,14 @@ public class RuleTests(Backend backend)
     [Fact]
     public void BackendUnreachableGivesBadGateway()
     {
-        backend.Stop();
-        try
+        backend.Without(() =>
         {
             using var device = new Device();
             device.Call("Login/CheckAppVersion", null, "version");
             Assert.Equal(502, Code(device.Js("version")));
             device.Call("Register/GetFormInfo");
             Assert.Equal(502, Code(device.Js("register.prepareForm")));
-        }
-        finally
-        {
-            backend.Start();
-        }
+        });
     }
 
     [Fact]
@@ -62,10 +57,10 @@ public class RuleTests(Backend backend)
         using var device = new Device();
         device.Call("Orders/AddOrderFavorite", new { Name = "Pier 3 & Tower? 100%" });
         Thread.Sleep(300);
-        device.Send("hybrid:Orders/AddOrderFavorite?{\"Data\":{\"Name\":\"Typed by hand\"}}");
+        device.Send("hybrid:Orders/AddOrderFavorite?{\"Data\":{\"Name\":\"Typed by hand?\"}}");
         Thread.Sleep(300);
         device.Call("Orders/LoadFavorites", new { });
-        Assert.Equal(new[] { "Pier 3 & Tower? 100%", "Typed by hand" },
+        Assert.Equal(new[] { "Pier 3 & Tower? 100%", "Typed by hand?" },
             device.Js("orders.favorites.loadFavorites")!.AsArray().Select(f => (string?)f!["Name"]));
     }
 

@@ -36,7 +36,7 @@ namespace Portable
             if (!url.StartsWith(UrlScheme)) return false;
             if (url == UrlScheme) return false;
 
-            var parts = url.Substring(UrlScheme.Length).Split('?');
+            var parts = url.Substring(UrlScheme.Length).Split(new[] { '?' }, 2);
             var methodName = parts[0];
             var moduleName = null as string;
             if (methodName.Contains("/"))
@@ -45,9 +45,10 @@ namespace Portable
                 moduleName = split[0];
                 methodName = split[1];
             }
-            var controller = Controllers[moduleName];
+            if (moduleName == null || !Controllers.TryGetValue(moduleName, out var controller)) return false;
 
             var method = controller.GetType().GetRuntimeMethod(methodName);
+            if (method == null) return false;
             var parameters = method.GetParameters();
             var requestType = parameters.FirstOrDefault()?.ParameterType;
             var data = null as object;
@@ -55,21 +56,22 @@ namespace Portable
 
             if (requestType != null)
             {
+                if (parts.Length < 2) return false;
                 data = parts[1].DecodeHybridObject(requestType);
                 paramsIn = new object[] { data };
             }
 
-            try
+            Task.Run(() =>
             {
-                Task.Run(() =>
+                try
                 {
                     method.Invoke(controller, paramsIn);
-                });
-            }
-            catch (Exception e)
-            {
-                e.ToString();
-            }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e);
+                }
+            });
 
             return true;
         }

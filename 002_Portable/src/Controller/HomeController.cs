@@ -40,14 +40,22 @@ namespace Portable.Controller
             };
             webView.ExecuteJSFunction("home.init", response);
 
-            // Outside any try, so a failed popup request leaves home.checkPopup uncalled.
-            Popup communication = await NewsService.GetPopup();
-            response = new HybridResponseModel
+            try
             {
-                ResultCode = communication.message.IsNullOrEmpty() ? ResultCode.NoContent : ResultCode.OK,
-                Data = communication
-            };
-            webView.ExecuteJSFunction("home.checkPopup", response);
+                Popup communication = await NewsService.GetPopup();
+                response = new HybridResponseModel
+                {
+                    ResultCode = communication.message.IsNullOrEmpty() ? ResultCode.NoContent : ResultCode.OK,
+                    Data = communication
+                };
+                webView.ExecuteJSFunction("home.checkPopup", response);
+            }
+            catch (HttpRequestException ex)
+            {
+                webView.LogException(ex);
+                webView.ExecuteJSFunction("home.checkPopup",
+                    new HybridResponseModel { Data = null, ResultCode = ResultCode.BadGateway });
+            }
         }
 
         public async void DontShowPopupAgain()

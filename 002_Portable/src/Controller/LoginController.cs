@@ -173,7 +173,7 @@ namespace Portable.Controller
 				ResultCode resultCode = appversion.success ? ResultCode.OK : ResultCode.Error;
 
 				string appVersion = webView.GetDeviceInfo().AppVersion;
-				// Version throws on an unparseable string, and that error is not caught here.
+				// Version throws on a missing or unparseable string; the catch below answers Error.
 				Version currentAppVersion = new Version(appVersion);
 				Version minAppVersion = new Version(appversion.MinVersion);
                 Version lastAppVersion = new Version(appversion.LastVersion);
@@ -194,6 +194,11 @@ namespace Portable.Controller
 			{
 				webView.LogException(ex);
 				webView.ExecuteJSFunction(model.Callback, new HybridResponseModel {Data = null, ResultCode = ResultCode.BadGateway });
+			}
+			catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is OverflowException)
+			{
+				webView.LogException(ex);
+				webView.ExecuteJSFunction(model.Callback, new HybridResponseModel {Data = null, ResultCode = ResultCode.Error });
 			}
 		}
 

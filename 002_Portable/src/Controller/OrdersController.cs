@@ -50,8 +50,9 @@ namespace Portable.Controller
     }
  
     /// <summary>
-    /// Async void: only HttpRequestException is caught, so any other failure, including a null
-    /// result, escapes with no JS callback at all.
+    /// Async void: only HttpRequestException is caught, which JsonClient throws for every call that
+    /// fails, times out or brings back no readable reply; any other failure escapes with no JS
+    /// callback at all.
     /// </summary>
     public async void SaveFollows(HybridRequestModel<JobSitesRequest> hybrid)
     {

@@ -113,8 +113,8 @@ namespace Portable.Controller
 
     public void VerifyEmailAddress(HybridRequestModel<CheckEmailAddress> email)
     {
-      // Each call starts a new poller without stopping an existing one. CancelEmailVerification
-      // and CancelRegistration stop only the instance GetService returns.
+      // Each call starts a new poller; RegisterService stops the one it replaces, so
+      // CancelEmailVerification and CancelRegistration stop the only one running.
       EmailVerificationService emailVerificationService = new EmailVerificationService(email.Data);
       emailVerificationService.AutoReset = true;
       emailVerificationService.IntervalSeconds = 10;

@@ -131,11 +131,18 @@ namespace Portable.Controller
       if (string.IsNullOrEmpty(pushToken))
         return;
       
-      // Async void with no catch: a network failure here is neither logged nor reported to JS.
-      await UsersService.SendPushToken(new Models.API.Users.PushTokenRequest
+      // A network failure is logged only; there is no JS callback to report it to.
+      try
       {
-        PushToken = pushToken
-      });
+        await UsersService.SendPushToken(new Models.API.Users.PushTokenRequest
+        {
+          PushToken = pushToken
+        });
+      }
+      catch (System.Net.Http.HttpRequestException e)
+      {
+        webView.LogException(e);
+      }
     }
     
 

@@ -8,7 +8,8 @@ namespace Portable.Helper
 {
     /// <summary>
     /// JSON over HTTP for the ApiServices. Every request carries the session token and the device
-    /// id. A failed connection and a non-success HTTP status both throw HttpRequestException.
+    /// id. A failed connection, a timeout, a non-success HTTP status and a reply that is not the
+    /// expected JSON all throw HttpRequestException.
     /// </summary>
     static class JsonClient
     {
@@ -58,10 +59,19 @@ namespace Portable.Helper
             request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + AuthorizationToken);
             request.Headers.TryAddWithoutValidation("DeviceId", DeviceId);
 
-            using (var response = await client.SendAsync(request))
+            try
             {
-                response.EnsureSuccessStatusCode();
-                return JsonConvert.DeserializeObject<TRes>(await response.Content.ReadAsStringAsync());
+                using (var response = await client.SendAsync(request))
+                {
+                    response.EnsureSuccessStatusCode();
+                    var result = JsonConvert.DeserializeObject<TRes>(await response.Content.ReadAsStringAsync());
+                    if (result == null) throw new JsonSerializationException("Empty reply from " + uri);
+                    return result;
+                }
+            }
+            catch (Exception e) when (e is OperationCanceledException || e is JsonException)
+            {
+                throw new HttpRequestException(e.Message, e);
             }
         }
     }

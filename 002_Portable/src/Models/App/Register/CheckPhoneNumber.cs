@@ -5,7 +5,7 @@ namespace Portable.Models.App.Register
         private string _phoneNumber;
         public string PhoneNumber
         {
-            get { return _phoneNumber.Replace(" ", ""); }
+            get { return _phoneNumber?.Replace(" ", ""); }
             set { _phoneNumber = value; }
         }
         public string Prefix { get; set; }
