@@ -200,13 +200,14 @@ public class JobTests(Backend backend)
         Assert.Contains("<string name=\"FirebaseToken\">\"push-token-1\"</string>", device.Preferences);
         device.Call("Settings/SendPushToken");
         backend.Output.Take(l => l == $"push token of {device.Email}: push-token-1");
-        // Offline the send fails without ending the app.
+        // Offline the send fails without ending the app; a data-only message shows nothing.
         backend.Without(() =>
         {
             device.Call("Settings/SendPushToken");
             Assert.False(device.Exited(3));
         });
 
+        device.Send("data");
         device.Send("push Truck on its way|Delivery 80000001 left the plant");
         device.Output.Take(l => l.StartsWith("notification ") && l.EndsWith(" Truck on its way: Delivery 80000001 left the plant"));
     }

@@ -91,8 +91,8 @@ public static class FirebaseConsts
 			}
 			catch (Exception ex)
 			{
-				// A 0 colour resource passed to ContextCompat.GetColor in SendLocalNotification
-				// will throw, as 0 is not a valid resource ID.
+				// GetInt returns 0 for a missing key too; SendLocalNotification then keeps the
+				// default colour, as 0 is not a valid resource ID.
 				return 0;
 			}
 		}

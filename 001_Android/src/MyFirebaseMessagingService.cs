@@ -17,29 +17,31 @@ public class MyFirebaseMessagingService : FirebaseMessagingService
 {
 	public override void OnNewToken(string token)
 	{
-		MainActivity._dataAccess.Save(KeysDict.FirebaseToken, token);
+		// The activity may not have been created yet: Firebase also hands out tokens while the app
+		// runs in the background.
+		(MainActivity._dataAccess ?? new DataAccess(this)).Save(KeysDict.FirebaseToken, token);
 		base.OnNewToken(token);
 	}
 
 	public override void OnMessageReceived(RemoteMessage message)
 	{
-		// GetNotification() is read twice and returns null for data-only messages, so those reach
-		// this method only to throw here.
-		SendLocalNotification(message.GetNotification().Title, message.GetNotification().Body);
+		// GetNotification() returns null for data-only messages, which show nothing.
+		if (message.GetNotification() != null)
+			SendLocalNotification(message.GetNotification().Title, message.GetNotification().Body);
 	}
 
 	public void SendLocalNotification(string messageTitle, string messageBody)
 	{
         var intent = MainActivity._context.PackageManager.GetLaunchIntentForPackage(MainActivity._context.PackageName);
-        // Request code 0 with OneShot means every notification shares one pending intent slot for
-        // the launch intent.
-        var pendingIntent = PendingIntent.GetActivity(MainActivity._context, 0, intent, PendingIntentFlags.OneShot);
+        // Request code 0 means every notification shares one pending intent for the launch intent,
+        // so it must not be one-shot: each of them opens the app.
+        var pendingIntent = PendingIntent.GetActivity(MainActivity._context, 0, intent, PendingIntentFlags.Immutable);
 
         // The channel ID must match the one FirebaseHelper.CreateNotificationChannel registers, or
         // on API 26 and later the notification is not shown.
         var notificationBuilder = new NotificationCompat.Builder(this, FirebaseConsts.CHANNEL_ID)
             .SetSmallIcon(FirebaseConsts.APP_ICON)
-            .SetColor(ContextCompat.GetColor(MainActivity._context, FirebaseConsts.ICON_COLOR))
+            .SetColor(FirebaseConsts.ICON_COLOR == 0 ? NotificationCompat.ColorDefault : ContextCompat.GetColor(MainActivity._context, FirebaseConsts.ICON_COLOR))
             .SetContentTitle(messageTitle)
             .SetContentText(messageBody)
             .SetStyle(new NotificationCompat.BigTextStyle().BigText(messageBody))

@@ -160,7 +160,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000
+        Immutable = 0x04000000
     }
 
     public class PendingIntent

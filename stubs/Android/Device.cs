@@ -79,6 +79,7 @@ namespace Android.Host
                     string[] message = arg.Split(new[] { '|' }, 2);
                     messagingService.OnMessageReceived(new RemoteMessage(message[0], message.Length > 1 ? message[1] : ""));
                     break;
+                case "data": messagingService.OnMessageReceived(new RemoteMessage()); break;
                 case "alert": Post(() => CurrentWebView().ChromeClient?.OnJsAlert(CurrentWebView(), CurrentWebView().Url, arg, new JsResult())); break;
                 case "confirm": Post(() => CurrentWebView().ChromeClient?.OnJsConfirm(CurrentWebView(), CurrentWebView().Url, arg, new JsResult())); break;
                 case "ok":

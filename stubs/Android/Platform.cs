@@ -155,7 +155,7 @@ namespace Java.IO
 
 namespace Firebase.Messaging
 {
-    /// <summary>The device hands it the tokens and messages typed as "token" and "push".</summary>
+    /// <summary>The device hands it the tokens and messages typed as "token", "push" and "data".</summary>
     public class FirebaseMessagingService : Service
     {
         public virtual void OnNewToken(string token) { }
@@ -166,6 +166,11 @@ namespace Firebase.Messaging
     public class RemoteMessage
     {
         private readonly Notification notification;
+
+        /// <summary>A data-only message: it has no notification part.</summary>
+        internal RemoteMessage()
+        {
+        }
 
         internal RemoteMessage(string title, string body)
         {
@@ -186,6 +191,8 @@ namespace Android.Support.V4.App
 {
     public class NotificationCompat
     {
+        public const int ColorDefault = 0;
+
         public class Builder
         {
             private readonly Notification notification = new Notification();

@@ -173,9 +173,7 @@ namespace Android
 			var tempParams = new List<string>();
 			foreach (var item in parameters)
 			{
-				// Keys and values are joined without URL encoding; '&', '=' or '#' in a value
-				// would split the query string.
-				tempParams.Add(item.Key + "=" + item.Value);
+				tempParams.Add(System.Uri.EscapeDataString(item.Key) + "=" + System.Uri.EscapeDataString(item.Value ?? ""));
 			}
 
 			var queryString = "?" + string.Join("&", tempParams);

@@ -83,8 +83,8 @@ namespace Android
 			}
 
 
-			// _dataAccess is set here, so a token arriving in OnNewToken before the activity has
-			// been created finds it still null.
+			// _dataAccess is set here; a token arriving in OnNewToken before the activity has been
+			// created is saved through a DataAccess of its own.
 			var dataAccess = new DataAccess(this);
 			_dataAccess = dataAccess;
 			HybridWebView hybridWebView = new HybridWebView(webView);
