@@ -80,10 +80,10 @@ namespace Portable
 
         private static MethodInfo GetRuntimeMethod(this Type type, string name)
         {
-            var typeList = type.GetRuntimeMethods();
-            foreach (var tl in typeList)
+            var methods = type.GetRuntimeMethods();
+            foreach (var method in methods)
             {
-                if (tl.Name == name && tl.IsPublic && !tl.IsSpecialName && tl.DeclaringType != typeof(object)) return tl;
+                if (method.Name == name && method.IsPublic && !method.IsSpecialName && method.DeclaringType != typeof(object)) return method;
             }
             return null;
         }

@@ -55,15 +55,15 @@ namespace Portable.Helper
 			// PclTimer.Start fires Tick at once, so an open socket sends without waiting the first
 			// 2 seconds.
 			PclTimer pclTimer = new PclTimer(TimeSpan.FromSeconds(2), null, false);
-			pclTimer.Tick += new EventHandler((e, args) =>
+			pclTimer.Tick += (timer, args) =>
 			{
 				WebSocket socket = GetConnection();
 				if (socket.ReadyState == WebSocketState.Open)
 				{
 					socket.Send(message);
-					((PclTimer)e).Stop();
+					((PclTimer)timer).Stop();
 				}
-			});
+			};
 			pclTimer.Start();
 		}
 
@@ -88,9 +88,9 @@ namespace Portable.Helper
 			// A new ping timer is made on each open; OnClose stops the previous one before the
 			// next open replaces it.
 			_pingTimer = new PclTimer(TimeSpan.FromSeconds(30), null, false);
-			_pingTimer.Tick += new EventHandler((ev, args) => {
+			_pingTimer.Tick += (timer, args) => {
 				SendMessage("ping");
-			});
+			};
 			_pingTimer.Start();
 		}
 
@@ -115,7 +115,7 @@ namespace Portable.Helper
 				// with no colon the payload is null.
 				string[] data = e.Data.Split(new char[] { ':' }, 2);
 				string action = data[0];
-				string param3 = data.Length > 1 ? data[1] : null;
+				string payload = data.Length > 1 ? data[1] : null;
 
 				switch (action)
 				{
@@ -136,7 +136,7 @@ namespace Portable.Helper
 						break;
 
 					case "Orders":
-						SetOrders(param3);
+						SetOrders(payload);
 						break;
 
 					case "UpdateJobsites":
@@ -144,7 +144,7 @@ namespace Portable.Helper
 						break;
 
 					case "Jobsites":
-						SetJobsites(param3);
+						SetJobsites(payload);
 						break;
 
 					case "UpdateCustomers":
@@ -152,14 +152,14 @@ namespace Portable.Helper
 						break;
 
 					case "Customers":
-						SetCustomers(param3);
+						SetCustomers(payload);
 						break;
 					case "UpdateNotifications":
 						UpdateNotifications();
 						break;
 
 					case "Notifications":
-						SetNotifications(param3);
+						SetNotifications(payload);
 						break;
 				}
 			}

@@ -13,7 +13,7 @@ namespace Portable.Services
             action = RunAsync;
         }
 
-        private async void RunAsync(object e, EventArgs args)
+        private async void RunAsync(object sender, EventArgs args)
         {
             UserDao userDao = new UserDao(DataAccess);
             var currentUser = userDao.GetCurrentUser();
@@ -38,7 +38,7 @@ namespace Portable.Services
                     };
 
                     WebView.ExecuteJSFunction("home.initAccountApprovalCheck", response);
-                    ((Helper.PclTimer)e).Stop();
+                    ((Helper.PclTimer)sender).Stop();
                 }
             }
             catch (HttpRequestException ex)

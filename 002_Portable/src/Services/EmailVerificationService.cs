@@ -17,7 +17,7 @@ namespace Portable.Services
             action = RunAsync;
         }
 
-        private async void RunAsync(object e, EventArgs args)
+        private async void RunAsync(object sender, EventArgs args)
         {
             try
             {
@@ -40,7 +40,7 @@ namespace Portable.Services
                     userDao.SetCurrentUser(user);
 
                     WebView.ExecuteJSFunction("register.verifyEmailAddress", response);
-                    ((PclTimer)e).Stop();
+                    ((PclTimer)sender).Stop();
                 }
             }
             catch (HttpRequestException ex)

@@ -31,7 +31,7 @@ namespace Portable.Services
             return range;
         }
 
-        private async void RunAsync(object e, EventArgs args)
+        private async void RunAsync(object sender, EventArgs args)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace Portable.Services
             action = RunAsync;
         }
 
-        private async void RunAsync(object e, EventArgs args)
+        private async void RunAsync(object sender, EventArgs args)
         {
             try
             {

@@ -14,7 +14,7 @@ namespace Portable.Services
             _model = model;
         }
 
-        private async void RunAsync(object e, EventArgs args)
+        private async void RunAsync(object sender, EventArgs args)
         {
             try
             {
