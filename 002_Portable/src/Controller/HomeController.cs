@@ -74,9 +74,8 @@ namespace Portable.Controller
         {
             try
             {
-                UserDao settingsDao = new UserDao(dataAccess);
                 // Throws when no user is stored; this exception is not caught here.
-                string country = settingsDao.GetCurrentUser().Country;
+                string country = userDao.GetCurrentUser().Country;
 
                 NewsResponse result = await NewsService.GetNews();
                 HybridResponseModel response = new HybridResponseModel

@@ -51,7 +51,6 @@ namespace Portable.Controller
         private async Task<Dictionary<string, string>> GetTranslationsAsync(string language)
         {
             LanguagesResponse languageResult = await UsersService.GetTranslationsAsync(language);
-            ResultCode resultCode = languageResult.success ? ResultCode.OK : ResultCode.Error;
 
             if (languageResult.success)
             {

@@ -47,7 +47,7 @@ namespace Portable.Controller
 					CheckStatusResponse statusResult = await UsersService.CheckStatusAsync(new CheckStatusRequest
 					{
 						email = currentUser.EmailAddress,
-						language = new SettingsDAO(dataAccess).GetLanguage(),
+						language = settingsDao.GetLanguage(),
 						device = DeviceUser.FromDeviceInfo(webView.GetDeviceInfo())
 					});
 
@@ -93,7 +93,7 @@ namespace Portable.Controller
 								language = settingsDao.GetLanguage(),
 								companyRegister = currentUser.CompanyRegister
 							},
-							ResultCode = ((int)statusResult.User.status >= 4) ? ResultCode.OK : ResultCode.NoContent
+							ResultCode = (statusResult.User.status >= UserStatus.PhoneNumberValidated) ? ResultCode.OK : ResultCode.NoContent
 						};
 
 						if (result.ResultCode == ResultCode.OK)

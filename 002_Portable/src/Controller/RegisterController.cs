@@ -249,7 +249,6 @@ namespace Portable.Controller
         if (verificationResult.success)
         {
           result = ResultCode.OK;
-          UserDao userDao = new UserDao(dataAccess);
           // Replaces the stored user completely; Country and CompanyRegister from the email step
           // are not carried over.
           userDao.SetCurrentUser(new User()

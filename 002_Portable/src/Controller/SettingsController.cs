@@ -34,7 +34,6 @@ namespace Portable.Controller
           resultCode = ResultCode.OK;
 
           SettingsDAO settingsDao = new SettingsDAO(dataAccess);
-          UserDao userDAO = new UserDao(dataAccess);
       
           Settings settings = settingsResult.settings;
           

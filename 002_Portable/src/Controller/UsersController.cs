@@ -56,17 +56,16 @@ namespace Portable.Controller
                     Data = result.users,
                 };
 
-                webView.ExecuteJSFunction("users.getCompanyUsers", new object[] { response, });
+                webView.ExecuteJSFunction("users.getCompanyUsers", response);
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction("users.getCompanyUsers", new object[] {
+                webView.ExecuteJSFunction("users.getCompanyUsers",
                     new HybridResponseModel() {
                         Data = null,
                         ResultCode = ResultCode.BadGateway
-                    }
-                });
+                    });
             }
         }
 
@@ -90,17 +89,16 @@ namespace Portable.Controller
                     Data = result.user,
                 };
 
-                webView.ExecuteJSFunction("users.getUser", new object[] { response, });
+                webView.ExecuteJSFunction("users.getUser", response);
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction("users.getUser", new object[] {
+                webView.ExecuteJSFunction("users.getUser",
                     new HybridResponseModel() {
                         Data = null,
                         ResultCode = ResultCode.BadGateway
-                    }
-                });
+                    });
             }
 
         }
@@ -124,12 +122,12 @@ namespace Portable.Controller
                 });
                 ResultCode resultCode = result.success ? ResultCode.OK : ResultCode.Error;
 
-                webView.ExecuteJSFunction("users.inviteUsers", new object[] { new HybridResponseModel() { Data = null, ResultCode = resultCode }, });
+                webView.ExecuteJSFunction("users.inviteUsers", new HybridResponseModel() { Data = null, ResultCode = resultCode });
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction("users.inviteUsers", new object[] { new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway }, });
+                webView.ExecuteJSFunction("users.inviteUsers", new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway });
             }
         }
 
@@ -151,17 +149,16 @@ namespace Portable.Controller
 
                 // The callback name differs from the method name. The JS side must register
                 // "users.getShiptosPermissions".
-                webView.ExecuteJSFunction("users.getShiptosPermissions", new object[] { response, });
+                webView.ExecuteJSFunction("users.getShiptosPermissions", response);
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction("users.getShiptosPermissions", new object[] {
+                webView.ExecuteJSFunction("users.getShiptosPermissions",
                     new HybridResponseModel() {
                         Data = null,
                         ResultCode = ResultCode.BadGateway
-                    }
-                });
+                    });
             }
         }
 
@@ -176,12 +173,12 @@ namespace Portable.Controller
                 var result = await UsersService.SetShiptosPermissions(new SetPermissionsRequest { permissions = model.Data });
                 ResultCode resultCode = result.success ? ResultCode.OK : ResultCode.Error;
 
-                webView.ExecuteJSFunction("users.savePermissions", new object[] { new HybridResponseModel() { Data = null, ResultCode = resultCode }, });
+                webView.ExecuteJSFunction("users.savePermissions", new HybridResponseModel() { Data = null, ResultCode = resultCode });
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction("users.savePermissions", new object[] { new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway }, });
+                webView.ExecuteJSFunction("users.savePermissions", new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway });
             }
 
         }
@@ -202,12 +199,12 @@ namespace Portable.Controller
 
                 // Unlike the handlers above, the callback name comes from the request, so the page
                 // chooses which JS function receives the reply.
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = null, ResultCode = resultCode }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = null, ResultCode = resultCode });
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway });
             }
 
         }
@@ -221,12 +218,12 @@ namespace Portable.Controller
 
                 // The notifications sent in are echoed back on every outcome, so the page knows
                 // which items the result refers to.
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = model.Data.notifications, ResultCode = resultCode }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = model.Data.notifications, ResultCode = resultCode });
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = model.Data.notifications, ResultCode = ResultCode.BadGateway }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = model.Data.notifications, ResultCode = ResultCode.BadGateway });
             }
         }
 
@@ -237,12 +234,12 @@ namespace Portable.Controller
                 var result = await UsersService.SeeNotifications(model.Data);
                 ResultCode resultCode = result.success ? ResultCode.OK : ResultCode.Error;
 
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = model.Data.notifications, ResultCode = resultCode }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = model.Data.notifications, ResultCode = resultCode });
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = model.Data.notifications, ResultCode = ResultCode.BadGateway }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = model.Data.notifications, ResultCode = ResultCode.BadGateway });
             }
 
         }
@@ -257,12 +254,12 @@ namespace Portable.Controller
                 var result = await UsersService.GetUserNotifications();
                 ResultCode resultCode = result.success ? ResultCode.OK : ResultCode.Error;
 
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = result.notifications, ResultCode = resultCode }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = result.notifications, ResultCode = resultCode });
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction(model.Callback, new object[] { new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway }, });
+                webView.ExecuteJSFunction(model.Callback, new HybridResponseModel() { Data = null, ResultCode = ResultCode.BadGateway });
             }
         }
 
@@ -282,17 +279,16 @@ namespace Portable.Controller
                 {
                     ResultCode = resultCode,
                 };
-                webView.ExecuteJSFunction(hybrid.Callback, new object[] { response, });
+                webView.ExecuteJSFunction(hybrid.Callback, response);
             }
             catch (HttpRequestException e)
             {
                 webView.LogException(e);
-                webView.ExecuteJSFunction(hybrid.Callback, new object[] {
+                webView.ExecuteJSFunction(hybrid.Callback,
                     new HybridResponseModel() {
                         Data = null,
                         ResultCode = ResultCode.BadGateway
-                    }
-                });
+                    });
             }
         }
 

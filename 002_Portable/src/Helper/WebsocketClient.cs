@@ -199,7 +199,7 @@ namespace Portable.Helper
 				ResultCode = ResultCode.OK,
 				Data = orderReponse.orders
 			};
-			_webView.ExecuteJSFunction("orders.getOrders", new object[] { response });
+			_webView.ExecuteJSFunction("orders.getOrders", response);
 			_webView.ExecuteJSFunction("app.methods.end");
 		}
 
@@ -225,7 +225,7 @@ namespace Portable.Helper
 					pendingSurveys = jobsitesResonse.pendingSurveys
 				}
 			};
-			_webView.ExecuteJSFunction("orders.getJobSites", new object[] { response });
+			_webView.ExecuteJSFunction("orders.getJobSites", response);
 		}
 
 		public static void UpdateCustomers()
@@ -246,7 +246,7 @@ namespace Portable.Helper
 				ResultCode = ResultCode.OK,
 				Data = customerResponse.customers
 			};
-			_webView.ExecuteJSFunction("orders.getCustomers", new object[] { response });
+			_webView.ExecuteJSFunction("orders.getCustomers", response);
 		}
 
 		internal static void SetNotifications(string notificationsJson)
@@ -257,7 +257,7 @@ namespace Portable.Helper
 				ResultCode = ResultCode.OK,
 				Data = notificationsResponse.notifications
 			};
-			_webView.ExecuteJSFunction("notifications.setNotifications", new object[] { response });
+			_webView.ExecuteJSFunction("notifications.setNotifications", response);
 		}
 
 		/// <summary>
