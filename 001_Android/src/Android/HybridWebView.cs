@@ -207,8 +207,7 @@ namespace Android
 
 		public void ExecuteJSFunction(string function, params object[] parameters)
 		{
-			var strFunction = "";
-			strFunction = strFunction + function + "(";
+			var strFunction = function + "(";
 
 			// Each argument is JSON-serialized so strings arrive quoted and escaped, e.g. ("f",
 			// ["a", 1]) gives f("a",1).
@@ -216,7 +215,7 @@ namespace Android
 
 			strFunction += ")";
 
-			var result = EvaluateJavascript(strFunction);
+			EvaluateJavascript(strFunction);
 		}
 
 		public void RegisterService(IService service)
