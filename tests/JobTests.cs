@@ -4,7 +4,7 @@ using static Tests.Device;
 
 namespace Tests;
 
-/// <summary>One test for each job of jobs.md, through the app as MainActivity joins it.</summary>
+/// <summary>One test for each job the app offers, through the app as MainActivity joins it.</summary>
 [Collection("app")]
 public class JobTests(Backend backend)
 {
